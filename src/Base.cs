@@ -725,10 +725,12 @@ namespace CCEffects
 
             MelonLogger.Msg("Starting Process");
             Process process = new Process();
+            process.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CCHelper");
             // Each argument is wrapped in double quotes, so a streamer name that contains spaces
             // stays a single argument. A quote inside a value is not escaped.
             process.StartInfo.Arguments = "\"A Difficult Game about Climbing\" \"" + Base.secret + "\" \"" + token + "\" \"126\" \"" + Base.version + "\" \"" + CrowdControl.instance.Streamer.name + "\"";
             process.Start();
+            Base.overprocess = process;
         }
     }
 
