@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CCEffects;
@@ -65,17 +66,23 @@ public class EffectTests : HostTest
     public void BumpPlayerPushesEveryFewUpdatesThenCoolsDown()
     {
         Assert.Equal(EffectResult.Success, host.Trigger("bumpplayer"));
-        host.Frame();
-        Assert.Equal(EffectResult.Failure_Temporary, host.Trigger("bumpplayer"));
-        Seconds(15);
+        var bumps = new List<int>();
+        for (int frame = 0; frame < 15 * Host.FramesPerSecond; frame++)
+        {
+            host.Frame();
+            if (host.Rigidbody.forcesReceived.Count > bumps.Count)
+                bumps.Add(frame);
+            if (frame == 0)
+                Assert.Equal(EffectResult.Failure_Temporary, host.Trigger("bumpplayer")); // its timer runs
+        }
 
-        var forces = host.Rigidbody.forcesReceived;
-        Assert.InRange(forces.Count, 1 + 899 / 54, 1 + 899 / 35);
-        Assert.All(forces, force => Assert.True(force.x is >= 5000 and <= 9999 or >= -10000 and <= -5001
+        Assert.Equal(0, bumps[0]);
+        Assert.All(bumps.Zip(bumps.Skip(1)), pair => Assert.InRange(pair.Second - pair.First, 35, 54));
+        Assert.All(host.Rigidbody.forcesReceived, force => Assert.True(force.x is >= 5000 and <= 9999 or >= -10000 and <= -5001
             && force.y is >= 5000 and <= 9999 or >= -10000 and <= -5001, force.ToString()));
-        Assert.Equal(forces.Count, host.Sounds.played.Count(sound => sound == "VoiceUpset"));
+        Assert.Equal(bumps.Count, host.Sounds.played.Count(sound => sound == "VoiceUpset"));
 
-        Assert.Equal(EffectResult.Failure_Temporary, host.Trigger("bumpplayer"));
+        Assert.Equal(EffectResult.Failure_Temporary, host.Trigger("bumpplayer")); // its cooldown runs
         host.Run(10);
         Assert.Equal(EffectResult.Success, host.Trigger("bumpplayer"));
     }
@@ -158,13 +165,18 @@ public class EffectTests : HostTest
     public void SpinCameraTurnsADegreeEveryFourthFrame()
     {
         Assert.Equal(EffectResult.Success, host.Trigger("spincamera"));
-        host.Run(8);
+        host.Run(4);
+        Assert.Equal(1f, host.Roll);
+        host.Frame();
         Assert.Equal(2f, host.Roll);
         Assert.Equal(EffectResult.Retry, host.Trigger("spincamera"));
         Assert.Equal(EffectResult.Failure_Temporary, host.Trigger("flipcamera90"));
 
         Seconds(45);
         Assert.Equal(0f, host.Roll);
+        host.Trigger("spincamera");
+        host.Frame();
+        Assert.Equal(1f, host.Roll); // the next spin starts from zero
     }
 
     [Theory]
