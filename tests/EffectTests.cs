@@ -77,6 +77,7 @@ public class EffectTests : HostTest
         }
 
         Assert.Equal(0, bumps[0]);
+        Assert.InRange(bumps.Count, 1 + 899 / 54, 1 + 899 / 35);
         Assert.All(bumps.Zip(bumps.Skip(1)), pair => Assert.InRange(pair.Second - pair.First, 35, 54));
         Assert.All(host.Rigidbody.forcesReceived, force => Assert.True(force.x is >= 5000 and <= 9999 or >= -10000 and <= -5001
             && force.y is >= 5000 and <= 9999 or >= -10000 and <= -5001, force.ToString()));
