@@ -38,21 +38,21 @@ public class Host
     /// <summary>Builds the scene, loads every effect of the pack and runs a first frame.</summary>
     public Host()
     {
-        Menu = new GameObject("PauseMenu").AddComponent<PauseMenu>();
-        Fade = new GameObject("Fade").AddComponent<FadeFromBlackScript>();
+        Menu = new GameObject().AddComponent<PauseMenu>();
+        Fade = new GameObject().AddComponent<FadeFromBlackScript>();
         Base.setProperty(Menu, "fadeBlackScript", Fade);
 
-        Climber = new GameObject("Climber").AddComponent<ClimberMain>();
-        Climber.arm_Left = new GameObject("LeftArm").AddComponent<ArmScript_v2>();
-        Climber.arm_Right = new GameObject("RightArm").AddComponent<ArmScript_v2>();
+        Climber = new GameObject().AddComponent<ClimberMain>();
+        Climber.arm_Left = new GameObject().AddComponent<ArmScript_v2>();
+        Climber.arm_Right = new GameObject().AddComponent<ArmScript_v2>();
         Sounds = Climber.arm_Right.gameObject.AddComponent<PlayerSoundManager>();
-        Hat = new GameObject("Hat");
+        Hat = new GameObject();
         Hat.SetActive(false);
         Base.setProperty(Climber, "hat", Hat);
 
-        Body = new GameObject("Body").AddComponent<Body>();
+        Body = new GameObject().AddComponent<Body>();
         Rigidbody = Body.gameObject.AddComponent<Rigidbody2D>();
-        CameraScript = new GameObject("Camera").AddComponent<CameraScript>();
+        CameraScript = new GameObject().AddComponent<CameraScript>();
         CameraScript.gameObject.AddComponent<Camera>();
 
         foreach (var type in typeof(Base).Assembly.GetTypes())

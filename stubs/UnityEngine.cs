@@ -9,11 +9,8 @@ namespace UnityEngine
     {
         readonly List<Component> components = new List<Component>();
 
-        public string name;
-
-        public GameObject(string name)
+        public GameObject()
         {
-            this.name = name;
             transform = AddComponent<Transform>();
         }
 
@@ -53,11 +50,9 @@ namespace UnityEngine
         public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
     }
 
-    public class Behaviour : Component { }
+    public class MonoBehaviour : Component { }
 
-    public class MonoBehaviour : Behaviour { }
-
-    public class Camera : Behaviour { }
+    public class Camera : Component { }
 
     public class Transform : Component
     {
