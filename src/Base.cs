@@ -255,6 +255,7 @@ namespace CCEffects
 		public static bool flip180 = false;
 		public static bool speedUp = false;
 		public static bool speedDown = false;
+		public static bool armDisabled = false;
 		public static string secret = "";
 		public static string version = "1.0.1";
 		public static Process overprocess = null;
@@ -427,8 +428,10 @@ namespace CCEffects
         {
             // Both arms have to be taking input before either one is disabled, so the two arm
             // effects never leave the climber with no working arm at once.
-            if (!Base.isReady() || !Base.climberMain.arm_Left.listenToInput || !Base.climberMain.arm_Right.listenToInput)
+            if (!Base.isReady() || Base.armDisabled || !Base.climberMain.arm_Left.listenToInput || !Base.climberMain.arm_Right.listenToInput)
                 return EffectResult.Failure_Temporary;
+
+            Base.armDisabled = true;
 
             CrowdControl.ActionQueue.Enqueue(() =>
             {
@@ -440,6 +443,7 @@ namespace CCEffects
 
         public override bool OnStop(CCEffectInstance effectInstance, bool force)
         {
+            Base.armDisabled = false;
             CrowdControl.ActionQueue.Enqueue(() =>
             {
                 Base.climberMain.arm_Left.listenToInput = true;
@@ -463,8 +467,10 @@ namespace CCEffects
     {
         public override EffectResult OnStart(CCEffectInstance effectInstance)
         {
-            if (!Base.isReady() || !Base.climberMain.arm_Left.listenToInput || !Base.climberMain.arm_Right.listenToInput)
+            if (!Base.isReady() || Base.armDisabled || !Base.climberMain.arm_Left.listenToInput || !Base.climberMain.arm_Right.listenToInput)
                 return EffectResult.Failure_Temporary;
+
+            Base.armDisabled = true;
 
             CrowdControl.ActionQueue.Enqueue(() =>
             {
@@ -476,6 +482,7 @@ namespace CCEffects
 
         public override bool OnStop(CCEffectInstance effectInstance, bool force)
         {
+            Base.armDisabled = false;
             CrowdControl.ActionQueue.Enqueue(() =>
             {
                 Base.climberMain.arm_Right.listenToInput = true;
