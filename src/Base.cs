@@ -385,7 +385,7 @@ namespace CCEffects
         }
     }
 
-	[MLCC_EffectData(ID = "launchplayer", Name = "Launch Player", Price = 50, Morality = 0, Description = "Launch the player in the air", Categories = new string[] { "Player" })]
+	[MLCC_EffectData(ID = "launchplayer", Name = "Launch Player", Price = 50, Morality = Morality.NEUTRAL, Description = "Launch the player in the air", Categories = new string[] { "Player" })]
 	class LaunchPlayer : MLCC_Effect
     {
         public override EffectResult OnTriggerEffect(CCEffectInstance effectInstance)
@@ -591,7 +591,7 @@ namespace CCEffects
         }
     }
 
-	[MLCC_EffectData(ID = "givecrown", Name = "Give Crown", Price = 50, Morality = 0, Description = "Give the player a crown", Categories = new string[] { "" })]
+	[MLCC_EffectData(ID = "givecrown", Name = "Give Crown", Price = 50, Morality = Morality.NEUTRAL, Description = "Give the player a crown", Categories = new string[] { "" })]
 	class GiveCrown : MLCC_Effect
     {
         public override EffectResult OnTriggerEffect(CCEffectInstance effectInstance)
@@ -628,7 +628,7 @@ namespace CCEffects
         }
     }
 
-	[MLCC_EffectData(ID = "confetti", Name = "Confetti", Price = 50, Morality = 0, Description = "Spawn some confetti", Categories = new string[] { "" })]
+	[MLCC_EffectData(ID = "confetti", Name = "Confetti", Price = 50, Morality = Morality.NEUTRAL, Description = "Spawn some confetti", Categories = new string[] { "" })]
 	class Confetti : MLCC_Effect
     {
         public override EffectResult OnTriggerEffect(CCEffectInstance effectInstance)
@@ -669,7 +669,7 @@ namespace CCEffects
         }
     }
 
-	[MLCC_TimedEffectData(ID = "fasthands", Name = "Fast Hands", Duration = 30, Price = 50, Morality = 0, Description = "Speed up the player's hands", Categories = new string[] { "Player" })]
+	[MLCC_TimedEffectData(ID = "fasthands", Name = "Fast Hands", Duration = 30, Price = 50, Morality = Morality.NEUTRAL, Description = "Speed up the player's hands", Categories = new string[] { "Player" })]
 	class FastHands : MLCC_TimedEffect
     {
         public override EffectResult OnStart(CCEffectInstance effectInstance)
@@ -906,7 +906,7 @@ namespace CCEffects
         }
     }
 
-    [MLCC_TimedEffectData(ID = "floatplayer", Name = "Float Player", Duration = 4f, Price = 50, Morality = 0, Description = "Make the player float out of control", Categories = new string[] { "Player" })]
+    [MLCC_TimedEffectData(ID = "floatplayer", Name = "Float Player", Duration = 4f, Price = 50, Morality = Morality.NEUTRAL, Description = "Make the player float out of control", Categories = new string[] { "Player" })]
 	class FloatPlayer : MLCC_TimedEffect
 	{
 		public override EffectResult OnStart(CCEffectInstance effectInstance)
