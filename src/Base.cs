@@ -258,7 +258,7 @@ namespace CCEffects
 		public static bool armDisabled = false;
 		public static string secret = "";
 		public static string version = "1.0.1";
-		public static Process overprocess = null;
+		public static Process helperProcess = null;
 
         /// <summary>
         /// Every effect is blocked while the game is paused, so timed effects wait until play
@@ -737,7 +737,7 @@ namespace CCEffects
             // stays a single argument. A quote inside a value is not escaped.
             process.StartInfo.Arguments = "\"A Difficult Game about Climbing\" \"" + Base.secret + "\" \"" + token + "\" \"126\" \"" + Base.version + "\" \"" + CrowdControl.instance.Streamer.name + "\"";
             process.Start();
-            Base.overprocess = process;
+            Base.helperProcess = process;
         }
     }
 

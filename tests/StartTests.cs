@@ -73,13 +73,13 @@ public class StartTests : HostTest
     {
         host.Authenticate("Some One", "abc");
         string secret = Base.secret;
-        Assert.True(Base.overprocess.WaitForExit(10000));
-        Assert.Equal(0, Base.overprocess.ExitCode);
+        Assert.True(Base.helperProcess.WaitForExit(10000));
+        Assert.Equal(0, Base.helperProcess.ExitCode);
 
         host.Authenticate("Some One", "abc");
         Assert.Equal(secret, Base.secret);
         Assert.Matches("^[A-Z0-9]{5}$", secret);
-        Base.overprocess.WaitForExit();
+        Base.helperProcess.WaitForExit();
     }
 
     [Fact]
