@@ -213,7 +213,7 @@ namespace CCEffects
             if (!patched)
             {
                 patched = true;
-                HarmonyLib.Harmony harmony = new Harmony("com.warpworld.adifficultgameaboutclimbingcc");
+                Harmony harmony = new Harmony("com.warpworld.adifficultgameaboutclimbingcc");
                 MelonLogger.Msg(string.Format("Harmony: {0}", harmony));
                 try
                 {
@@ -266,14 +266,7 @@ namespace CCEffects
         /// </summary>
         public static bool isReady()
         {
-			bool ready = true;
-
-			if (PauseMenu.GameIsPaused)
-            {
-				ready = false;
-            }
-
-			return ready;
+			return !PauseMenu.GameIsPaused;
 	    }
 
 		/// <summary>
