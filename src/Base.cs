@@ -168,7 +168,7 @@ class CameraPatch
             // An action that throws is kept and retried next frame, for example while pauseMenu or
             // climberMain is still null. It is never dropped, so one that always fails is retried
             // every frame.
-            var temp = new Queue<System.Action>();
+            var retry = new Queue<System.Action>();
 
             while (CrowdControl.ActionQueue.Count > 0)
             {
@@ -179,14 +179,14 @@ class CameraPatch
                 }
                 catch (Exception)
                 {
-                    temp.Enqueue(doAction);
+                    retry.Enqueue(doAction);
                 }
             }
 
             // The queue is replaced only when something failed. When every action succeeded, the
             // emptied original queue stays in place.
-            if (temp.Count > 0)
-                CrowdControl.ActionQueue = temp;
+            if (retry.Count > 0)
+                CrowdControl.ActionQueue = retry;
         }
     }
 }
