@@ -391,7 +391,7 @@ namespace CCEffects
                 // This is fetched right away, so a missing body throws here and is reported as a
                 // temporary failure instead of failing later inside the queue.
                 Rigidbody2D body = Base.body.GetComponent<Rigidbody2D>();
-                // Worked example: Next(0, 15000) minus 7500 gives a sideways push in the range
+                // Next(0, 15000) minus 7500 gives a sideways push in the range
                 // -7500 to 7499, with an upward push of 70000 to 99999.
                 float xForce = Base.rnd.Next(0, 15000);
                 xForce -= 7500;
@@ -557,7 +557,7 @@ namespace CCEffects
             if (Base.bumpTimer == 0)
             {
                 Rigidbody2D body = Base.body.GetComponent<Rigidbody2D>();
-                // Worked example: 5000 to 9999 each way, and when the coin flip comes up the push
+                // 5000 to 9999 each way, and when the coin flip comes up the push
                 // is flipped to -10000 to -5001. Each axis is flipped on its own.
                 float xForce = Base.rnd.Next(5000, 10000);
                 if (Base.rnd.Next(0,2) == 1)
